@@ -2,7 +2,6 @@ using RalnoBex.Connector;
 using RalnoBex.PrintSpool;
 using RalnoBex.Properties;
 using RalnoBex.Services;
-using RalnoBex.Services.Print;
 using System;
 using System.Drawing;
 using System.Drawing.Printing;

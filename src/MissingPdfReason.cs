@@ -5,6 +5,6 @@ namespace RalnoBex
     /// </summary>
     enum MissingPdfReason
     {
-        DEACTIVATED, NOT_FOUND
+        Unavailable, Unsupported
     }
 }

@@ -138,7 +138,7 @@ namespace RalnoBex
             {
                 try
                 {
-                    versionService.EvaluateInstallationRecommendations(result.Update);
+                    versionService.EvaluateInstallationRecommendations(result.Update, null);
                 }
                 catch (Exception fail)
                 {

@@ -1,4 +1,3 @@
-using RalnoBex.Connector.Dtos.GenSigan;
 using System;
 using System.Security.Cryptography.X509Certificates;
 

@@ -323,8 +323,8 @@ namespace RalnoBex.Connector
 
                 long millisSleep = SignatureCheckResultWaitTimer
                     .CalculateMillisBetweenTries(
-                        elapsedTimeMillis: stopwatch.ElapsedMilliseconds,
-                        maxTimeMillis: waitTimeMillis);
+                        alreadyWaitedMillis: stopwatch.ElapsedMilliseconds,
+                        maxTotalWaitMillis: waitTimeMillis);
 
                 if (millisSleep > 0)
                 {

@@ -19,7 +19,9 @@ namespace RalnoBex.Crypto
 
         private readonly PKCS11Provider provider;
 
-        private Pkcs11 pkcs11 = null;
+        private static readonly Pkcs11InteropFactories factories = new Pkcs11InteropFactories();
+
+        private IPkcs11Library pkcs11 = null;
 
         public event Action<bool> Connecting;
 
@@ -28,21 +30,21 @@ namespace RalnoBex.Crypto
         //
         // Also available other attributes: CKA_END_DATE, CKA_START_DATE, CKA_TRUST_*, CKA_CERT_SHA1_HASH, ...
         //
-        private static readonly List<ObjectAttribute> certQuery = new List<ObjectAttribute>();
+        private static readonly List<IObjectAttribute> certQuery = new List<IObjectAttribute>();
         private static readonly List<CKA> readSerial = new List<CKA>();
         private static readonly List<CKA> readCertContent = new List<CKA>();
-        private static readonly List<ObjectAttribute> readPrivateKey = new List<ObjectAttribute>();
+        private static readonly List<IObjectAttribute> readPrivateKey = new List<IObjectAttribute>();
 
         static PKCS11Connection()
         {
-            certQuery.Add(new ObjectAttribute(CKA.CKA_CLASS, CKO.CKO_CERTIFICATE));
-            certQuery.Add(new ObjectAttribute(CKA.CKA_CERTIFICATE_TYPE, CKC.CKC_X_509));
+            certQuery.Add(factories.ObjectAttributeFactory.Create(CKA.CKA_CLASS, CKO.CKO_CERTIFICATE));
+            certQuery.Add(factories.ObjectAttributeFactory.Create(CKA.CKA_CERTIFICATE_TYPE, CKC.CKC_X_509));
 
             readSerial.Add(CKA.CKA_SERIAL_NUMBER);
 
             readCertContent.Add(CKA.CKA_VALUE);
 
-            readPrivateKey.Add(new ObjectAttribute(CKA.CKA_CLASS, CKO.CKO_PRIVATE_KEY));
+            readPrivateKey.Add(factories.ObjectAttributeFactory.Create(CKA.CKA_CLASS, CKO.CKO_PRIVATE_KEY));
         }
 
         public PKCS11Connection(PKCS11Provider provider)
@@ -98,7 +100,7 @@ namespace RalnoBex.Crypto
             }
         }
 
-        private bool FindMatchingSlotAndPerformInSession(CertificateHolder certHolder, IEnumerable<Slot> slots, Func<Session, Slot, bool> action)
+        private bool FindMatchingSlotAndPerformInSession(CertificateHolder certHolder, IEnumerable<ISlot> slots, Func<ISession, ISlot, bool> action)
         {
             {
                 // get the serial number of the selected certificate, we need to find it on the card
@@ -107,32 +109,31 @@ namespace RalnoBex.Crypto
 
                 foreach (var slot in slots)
                 {
-                    SlotInfo slotInfo = slot.GetSlotInfo();
+                    ISlotInfo slotInfo = slot.GetSlotInfo();
                     log.DebugFormat(
                         "Slot\n  Manufacturer:       {0}\n  Description:        {1}\n  Token present:      {2}\n  Slot ID:            {3}",
                             slotInfo.ManufacturerId, slotInfo.SlotDescription, slotInfo.SlotFlags.TokenPresent, slotInfo.SlotId);
 
-                    TokenInfo tokenInfo = slot.GetTokenInfo();
+                    ITokenInfo tokenInfo = slot.GetTokenInfo();
                     log.DebugFormat(
                         "Token\n  Model:              {0}\n  Hardware version:   {1}\n  Firmware version:   {2}\n  Label:              {3}",
                             tokenInfo.Model, tokenInfo.HardwareVersion, tokenInfo.FirmwareVersion, tokenInfo.Label);
 
                     log.Debug("Stelle Verbindung zu Signaturkarte her");
-                    using (Session session = slot.OpenSession(SessionType.ReadOnly))
+                    using (ISession session = slot.OpenSession(SessionType.ReadOnly))
                     {
-                        session.CloseWhenDisposed = true;
                         // find certs
                         log.Debug("Ermittle Zertifikate auf Signaturkarte");
-                        List<ObjectHandle> cards = session.FindAllObjects(certQuery);
+                        List<IObjectHandle> cards = session.FindAllObjects(certQuery);
                         log.DebugFormat("Es wurden {0} Zertifikate gefunden, diese werden nun mit dem zu verwendenden Zertifikat verglichen", cards.Count);
                         var certNr = 1;
-                        foreach (ObjectHandle cert in cards)
+                        foreach (IObjectHandle cert in cards)
                         {
                             log.DebugFormat("Prüfe Zertifikat #{0}", certNr++);
                             // check the serial number of that certificate
                             // CKA_SERIAL_NUMBER seems ok in all cases, certPart.ode/nmcert.cer does not transmit it with CKA_SERIAL_NUMBER, but it's also not part of the ID in hex :-?
                             var certsSerial = session.GetAttributeValue(cert, readSerial);
-                            foreach (ObjectAttribute serialCert in certsSerial)
+                            foreach (IObjectAttribute serialCert in certsSerial)
                             {
                                 var serialCertBytes = serialCert.GetValueAsByteArray();
                                 // The attribute bytes are copied before reversing so the array
@@ -176,7 +177,7 @@ namespace RalnoBex.Crypto
             NotifyConnecting(true);
             try
             {
-                List<Slot> slotList = pkcs11.GetSlotList(SlotsType.WithTokenPresent);
+                List<ISlot> slotList = pkcs11.GetSlotList(SlotsType.WithTokenPresent);
                 var orderedSortedSlotList = OrderSlotsByProbability(slotList).ToList();
                 SmartCardInfo result = null;
 
@@ -212,9 +213,9 @@ namespace RalnoBex.Crypto
             }
         }
 
-        private SmartCardInfo GetSmartCardInfo(CertificateHolder certHolder, Slot slot)
+        private SmartCardInfo GetSmartCardInfo(CertificateHolder certHolder, ISlot slot)
         {
-            TokenInfo tokenInfo = slot.GetTokenInfo();
+            ITokenInfo tokenInfo = slot.GetTokenInfo();
             return new SmartCardInfo()
             {
                 Label = tokenInfo.Label,
@@ -226,16 +227,15 @@ namespace RalnoBex.Crypto
 
         public void IterateAllCertificates(CancellationToken cancelToken, Func<CertificateHolder, bool> certHandler)
         {
-            List<Slot> slotList = pkcs11.GetSlotList(SlotsType.WithTokenPresent);
+            List<ISlot> slotList = pkcs11.GetSlotList(SlotsType.WithTokenPresent);
             var sortedSlotList = OrderSlotsByProbability(slotList); ;
             foreach (var sortedSlot in sortedSlotList.ToList())
             {
                 if (cancelToken.IsCancellationRequested) { break; }
-                using (Session session = sortedSlot.OpenSession(SessionType.ReadOnly))
+                using (ISession session = sortedSlot.OpenSession(SessionType.ReadOnly))
                 {
-                    session.CloseWhenDisposed = true;
-                    List<ObjectHandle> cards = session.FindAllObjects(certQuery);
-                    foreach (ObjectHandle cert in cards)
+                    List<IObjectHandle> cards = session.FindAllObjects(certQuery);
+                    foreach (IObjectHandle cert in cards)
                     {
                         // Only the first CKA_VALUE attribute is read; it holds the DER bytes of
                         // the certificate.
@@ -257,7 +257,7 @@ namespace RalnoBex.Crypto
             var didReturnResult = false;
 
             log.Debug("Ermittle Signaturkarten-Zugänge");
-            List<Slot> slotList = pkcs11.GetSlotList(SlotsType.WithTokenPresent);
+            List<ISlot> slotList = pkcs11.GetSlotList(SlotsType.WithTokenPresent);
             log.DebugFormat("Es wurden {0} Zugänge gefunden, die nun sortiert werden", slotList.Count);
             var orderedSortedSlotList = OrderSlotsByProbability(slotList);
 
@@ -339,7 +339,7 @@ namespace RalnoBex.Crypto
         /// </summary>
         /// <param name="slots"></param>
         /// <returns></returns>
-        private IEnumerable<Slot> OrderSlotsByProbability(List<Slot> slots)
+        private IEnumerable<ISlot> OrderSlotsByProbability(List<ISlot> slots)
         {
             // Reverse runs first and OrderBy is a stable sort, so slots that compare equal keep
             // the reversed order.
@@ -347,12 +347,12 @@ namespace RalnoBex.Crypto
                         .OrderBy(s => s, new SlotComparer()); // sort very unlikely PKCS11 drivers to the end via comparator
         }
 
-        private Signature SignData(Session session, ObjectHandle cert, byte[] dataToSign)
+        private Signature SignData(ISession session, IObjectHandle cert, byte[] dataToSign)
         {
             log.Debug("Hole Referenz zu privatem Signatur-Schlüssel im gewählten Zertifikat");
             // The search matches every private key in the session, not one tied to the
             // certificate, which is why more than one key is rejected below.
-            List<ObjectHandle> privateKey = session.FindAllObjects(readPrivateKey);
+            List<IObjectHandle> privateKey = session.FindAllObjects(readPrivateKey);
             if (privateKey.Count == 0)
             {
                 log.Debug("Kein privater Schlüssel gefunden");
@@ -364,7 +364,7 @@ namespace RalnoBex.Crypto
                 log.Debug("Privater Schlüssel gefunden!");
                 // The mechanism is SHA-256 with RSA-PSS, so the card hashes the input itself;
                 // dataToSign is the raw data.
-                using (var signMech = new Mechanism(CKM.CKM_SHA256_RSA_PKCS_PSS))
+                using (var signMech = factories.MechanismFactory.Create(CKM.CKM_SHA256_RSA_PKCS_PSS))
                 {
                     log.Debug("Lasse Daten durch Signaturkarte mit privatem Schlüssel signieren");
                     var result = session.Sign(signMech, privateKey[0], dataToSign);
@@ -385,17 +385,17 @@ namespace RalnoBex.Crypto
             }
         }
 
-        private Pkcs11 LoadPKCS11Library(string path)
+        private IPkcs11Library LoadPKCS11Library(string path)
         {
             log.DebugFormat("Versuche mit Treiber zu verbinden: {0}", path);
             // SingleThreaded means the library is not initialised for calls from several threads
             // at once.
-            return new Pkcs11(path, AppType.SingleThreaded);
+            return factories.Pkcs11LibraryFactory.LoadPkcs11Library(factories, path, AppType.SingleThreaded);
         }
 
         public void Dispose()
         {
-            if (pkcs11 != null && !pkcs11.Disposed)  // direct unloading of driver may fail with NPEs in later gc or custom Dispose() impls
+            if (pkcs11 != null)  // direct unloading of driver may fail with NPEs in later gc or custom Dispose() impls
             {
                 var toDispose = pkcs11;
                 // The field is cleared before disposing, so a later LoadDriver loads the driver
@@ -409,9 +409,9 @@ namespace RalnoBex.Crypto
         }
     }
 
-    internal class SlotComparer : IComparer<Slot>
+    internal class SlotComparer : IComparer<ISlot>
     {
-        public int Compare(Slot x, Slot y)
+        public int Compare(ISlot x, ISlot y)
         {
             var xInfo = x.GetSlotInfo();
             var yInfo = y.GetSlotInfo();

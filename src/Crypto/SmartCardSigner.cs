@@ -8,14 +8,6 @@ using System.Threading.Tasks;
 
 namespace RalnoBex.Crypto
 {
-	public class SmartCardInfo
-	{
-		public string Label { get; set; }
-		public string SerialNumber { get; set; }
-		public DateTime ValidSince { get; set; }
-		public DateTime ValidUntil { get; set; }
-	}
-
 	public class SmartCardSigner
 	{
 		private static readonly ILog log = LogManager.GetLogger(typeof(SmartCardSigner));

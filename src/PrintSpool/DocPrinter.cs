@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using RalnoBex.Properties;
 using log4net;
 using PdfiumViewer;
-using RalnoBex.crypto;
 using System.Management;
 using System.ComponentModel;
 

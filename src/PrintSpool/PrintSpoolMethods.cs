@@ -1,5 +1,4 @@
 using System;
-using System.Printing;
 using System.Runtime.InteropServices;
 
 namespace RalnoBex.PrintSpool

@@ -4,7 +4,6 @@ using System.Management;
 using RalnoBex.Properties;
 using System.Windows.Forms;
 using log4net;
-using System.Printing;
 using System.Drawing.Printing;
 
 namespace RalnoBex.PrintSpool

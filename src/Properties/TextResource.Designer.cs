@@ -48,6 +48,24 @@ namespace RalnoBex.Properties {
         }
         
         /// <summary>
+        ///   Sucht eine lokalisierte Zeichenfolge, die Gültig von {0:dd.MM.yyyy} bis {1:dd.MM.yyyy} ähnelt.
+        /// </summary>
+        internal static string CertValiditiy {
+            get {
+                return ResourceManager.GetString("CertValiditiy", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Sucht eine lokalisierte Zeichenfolge, die Seriennummer {0}, gültig von {1:dd.MM.yyyy} bis {2:dd.MM.yyyy} ähnelt.
+        /// </summary>
+        internal static string CertNumberAndValid {
+            get {
+                return ResourceManager.GetString("CertNumberAndValid", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Sucht eine lokalisierte Zeichenfolge, die Der CKR PIN ist gesperrt ähnelt.
         /// </summary>
         internal static string CkrPinLocked {

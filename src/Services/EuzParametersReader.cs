@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using System.Collections.Generic;
 using RalnoBex.Properties;
 using System.Security.Cryptography.X509Certificates;
-using RestSharp.Extensions.MonoHttp;
+using System.Web;
 
 namespace RalnoBex.Services {
   /// <summary>

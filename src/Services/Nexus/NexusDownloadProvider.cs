@@ -3,6 +3,7 @@ using System.IO;
 using System.Security.Cryptography;
 using RalnoBex.Connector.Dtos.Sig.Nexus;
 using RalnoBex.Model;
+using File = System.IO.File;
 
 namespace RalnoBex.Services.Nexus
 {

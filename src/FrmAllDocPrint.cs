@@ -1,0 +1,152 @@
+using RalnoBex.Connector;
+using RalnoBex.PrintSpool;
+using RalnoBex.Services;
+using System;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace RalnoBex
+{
+    /// <summary>
+    /// Prints every document of the connector with its own number of copies, one after the other,
+    /// on the printer saved for other documents.
+    /// </summary>
+    public partial class FrmAllDocPrint : Form, PrintForm
+    {
+        private const String SETTINGS_KEY = "";
+        private readonly PrintFormController controller;
+        private readonly PrintConnector connector;
+
+        public FrmAllDocPrint(PrintConnector connector)
+        {
+            InitializeComponent();
+            this.connector = connector;
+            controller = new PrintFormController(connector, this);
+            this.connector.FetchComplete += connector_Complete;
+            ShowPrinter();
+        }
+
+        void connector_Complete()
+        {
+            Invoke((MethodInvoker)delegate
+            {
+                foreach (AntragDruckDokument doc in connector.GetDocuments())
+                {
+                    int row = dgvDocuments.Rows.Add(doc.filename, (int)Math.Min(doc.suggestedCopies, doc.allCopies));
+                    dgvDocuments.Rows[row].Tag = doc;
+                }
+            });
+        }
+
+        private void ShowPrinter()
+        {
+            PrinterSettings settings = SettingPersistence.LoadPrinterSettings(SETTINGS_KEY);
+            if (settings != null)
+            {
+                lblPrinterName.Text = settings.GetPrinterName(37);
+                lblPrinterName.ForeColor = Color.Empty;
+            }
+        }
+
+        private bool AllSettingsAreValid()
+        {
+            return dgvDocuments.Rows.Cast<DataGridViewRow>().Any(r => (int)r.Cells[colCopies.Index].Value > 0)
+                && SettingPersistence.LoadPrinterSettings(SETTINGS_KEY) != null;
+        }
+
+        private void btnSelectPrinter_Click(object sender, EventArgs e)
+        {
+            var first = connector.GetDocuments().FirstOrDefault() as AntragDruckDokument;
+            new FrmPrintSettings(connector, SETTINGS_KEY, false, true, "für Dokumente", first) { TestPrintEnabled = true }.ShowDialog(this);
+            ShowPrinter();
+            btnPrint.Enabled = AllSettingsAreValid();
+        }
+
+        private void dgvDocuments_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            btnPrint.Enabled = AllSettingsAreValid();
+        }
+
+        private void btnPrint_Click(object sender, EventArgs e)
+        {
+            dgvDocuments.EndEdit();
+            var jobs = dgvDocuments.Rows.Cast<DataGridViewRow>()
+                .Select(r => new { Document = (AntragDruckDokument)r.Tag, Copies = (int)r.Cells[colCopies.Index].Value })
+                .Where(j => j.Copies > 0).ToList();
+            foreach (var job in jobs)
+            {
+                var check = PrinterChecker.IsValidPrinterSettings(SettingPersistence.LoadPrinterSettings(SETTINGS_KEY), job.Document, connector.IsDemoMode);
+                if (check != PrinterChecker.PrinterCheckResult.OK)
+                {
+                    PrinterChecker.ShowPrintSelectError(check, job.Document);
+                    return;
+                }
+            }
+            EnableButtons(false);
+            CustomPrinterSettings customSettings = new CustomPrinterSettings(
+                Convert.ToSingle(SettingPersistence.LoadSetting("horizontalOffset" + SETTINGS_KEY)),
+                Convert.ToSingle(SettingPersistence.LoadSetting("verticalOffset" + SETTINGS_KEY)),
+                SettingPersistence.LoadScale(SETTINGS_KEY));
+
+            // Each document starts only when the one before has printed; a failure stops the rest.
+            Task chain = Tools.GetCompletedTask();
+            foreach (var job in jobs)
+            {
+                chain = chain.ContinueWith(t =>
+                {
+                    PrinterSettings printerSettings = SettingPersistence.LoadPrinterSettings(SETTINGS_KEY);
+                    printerSettings.Copies = (short)job.Copies;
+                    controller.StartPrint(job.Document.Id, printerSettings, customSettings).Wait();
+                }, TaskContinuationOptions.OnlyOnRanToCompletion);
+            }
+            chain.ContinueWith(t =>
+            {
+                PrintPolicy.OnPrintProcessCompleted();
+            }, TaskContinuationOptions.OnlyOnRanToCompletion);
+        }
+
+        #region PrintForm Members
+
+        public void EnableButtons(bool state)
+        {
+            Invoke((MethodInvoker)delegate { btnPrint.Enabled = state && AllSettingsAreValid(); });
+        }
+
+        public string GetPrintSuccessMessage(DocPrinter sender)
+        {
+            return "Ihr Ausdruck von " + sender.PrintedCopyCount + " Exemplar(en) des Dokuments '" + sender.Document.filename + "' wurde durchgeführt und gezählt.";
+        }
+
+        public void HandlePrintComplete(DocPrinter.PrintState state, DocPrinter sender)
+        {
+            if (state == DocPrinter.PrintState.PrintJobComplete)
+            {
+                Invoke((MethodInvoker)delegate
+                {
+                    var row = dgvDocuments.Rows.Cast<DataGridViewRow>().First(r => r.Tag == sender.Document);
+                    row.Cells[colCopies.Index].Value = (int)sender.Document.suggestedCopies;
+                });
+            }
+        }
+
+        public Form GetForm()
+        {
+            return this;
+        }
+
+        #endregion
+
+        private void FrmAllDocPrint_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            connector.ReportAppClosed();
+        }
+
+        private void FrmAllDocPrint_Shown(object sender, EventArgs e)
+        {
+            connector.FetchDruckDataAsync();
+        }
+    }
+}
