@@ -605,7 +605,7 @@ namespace RalnoBex
                 // for end user reference transfer all assemblies in separate lines
                 data.Assemblies = string.Join("\n", AppDomain.CurrentDomain.GetAssemblies().Select(value => value.FullName));
                 var req = new RestRequest(ReportErrorAddress, Method.POST);
-                req.AddParameter(req.JsonSerializer.ContentType,
+                req.AddParameter("application/json",
                     JsonConvert.SerializeObject(data), ParameterType.RequestBody);
                 SendData(req);
             }

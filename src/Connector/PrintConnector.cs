@@ -47,7 +47,7 @@ namespace RalnoBex.Connector
         {
             log.InfoFormat("PRINT COMPLETE, SUCCESS? {0}", success);
             var request = new RestRequest(endpoints.PostPrintComplete, Method.POST);
-            request.AddParameter(request.JsonSerializer.ContentType, JsonConvert.SerializeObject(new DruckClientPrintCompleteDto
+            request.AddParameter("application/json", JsonConvert.SerializeObject(new DruckClientPrintCompleteDto
             {
                 Id = doc.Id,
                 Printer = lastJobInfo?.PrinterName,
@@ -81,7 +81,7 @@ namespace RalnoBex.Connector
 
             try {
                 var request = new RestRequest(endpoints.PostReportProgress, Method.POST);
-                request.AddParameter(request.JsonSerializer.ContentType, JsonConvert.SerializeObject(action), ParameterType.RequestBody);
+                request.AddParameter("application/json", JsonConvert.SerializeObject(action), ParameterType.RequestBody);
                 SendData(request);
             } catch (Exception e) {
                 log.Error(e);

@@ -150,7 +150,7 @@ namespace RalnoBex.Connector
             {
                 var request = new RestRequest(endpoints.PostReportProgress, Method.POST);
                 var json = JsonConvert.SerializeObject(action);
-                request.AddParameter(request.JsonSerializer.ContentType, json, ParameterType.RequestBody);
+                request.AddParameter("application/json", json, ParameterType.RequestBody);
                 SendData(request);
             }
             catch (Exception ex)
@@ -211,7 +211,7 @@ namespace RalnoBex.Connector
                 var request = new RestRequest(endpoints.PostTelemetrics, Method.POST);
                 var dto = new TelemetricMessageDto() { Code = code, Message = message };
                 var json = JsonConvert.SerializeObject(dto);
-                request.AddParameter(request.JsonSerializer.ContentType, json, ParameterType.RequestBody);
+                request.AddParameter("application/json", json, ParameterType.RequestBody);
                 SendData(request);
             }
             catch (Exception ex)
@@ -290,7 +290,7 @@ namespace RalnoBex.Connector
             {
                 var request = new RestRequest(endpoints.PostRequestSignatureCheck, Method.POST);
                 var json = JsonConvert.SerializeObject(document.Signature);
-                request.AddParameter(request.JsonSerializer.ContentType, json, ParameterType.RequestBody);
+                request.AddParameter("application/json", json, ParameterType.RequestBody);
                 return MakeCall<SignatureCheckDto>(request);
             }, 3, "Abgabe der Signatur zur Prüfung");
 
@@ -513,7 +513,7 @@ namespace RalnoBex.Connector
             {
                 String json = JsonConvert.SerializeObject(dto);
                 IRestRequest request = new RestRequest(link, Method.POST);
-                request.AddParameter(request.JsonSerializer.ContentType, json, ParameterType.RequestBody);
+                request.AddParameter("application/json", json, ParameterType.RequestBody);
 
                 MakeCall(request);
             } catch (Exception e)
@@ -553,7 +553,7 @@ namespace RalnoBex.Connector
             {
                 IRestRequest request = new RestRequest(endpoints.PostNexusCheck, Method.POST);
                 string json = JsonConvert.SerializeObject(dto);
-                request.AddParameter(request.JsonSerializer.ContentType, json, ParameterType.RequestBody);
+                request.AddParameter("application/json", json, ParameterType.RequestBody);
 
                 return MakeCall<NexusUpdateDto>(request);
             } else

@@ -48,8 +48,7 @@ namespace RalnoBex.Crypto
 		/// </summary>
 		public CertificateHolder(X509Certificate2 certificate, PKCS11Provider provider)
 		{
-			Certificate = new X509Certificate2();
-			Certificate.Import(certificate.RawData);
+			Certificate = new X509Certificate2(certificate.RawData);
 			FriendlyName = certificate.FriendlyName;
 			this.PKCS11Provider = provider;
 			this.IsVerifiedPKCS11ProviderName = false;
