@@ -40,6 +40,11 @@ namespace RalnoBex
             var paper = settings.PaperSizes.Cast<PaperSize>().FirstOrDefault(p => p.PaperName == values["paper"]);
             if (paper != null)
             {
+                // Mono leaves paper sizes it does not recognise, A4 among them, as Custom; the name tells the kind.
+                if (paper.Kind == PaperKind.Custom && Enum.TryParse(paper.PaperName, out PaperKind kind))
+                {
+                    paper.RawKind = (int)kind;
+                }
                 settings.DefaultPageSettings.PaperSize = paper;
             }
             if (int.TryParse(values["duplex"], out int duplex) && Enum.IsDefined(typeof(Duplex), duplex))

@@ -73,7 +73,9 @@ namespace RalnoBex
                 {
                     return;
                 }
-                var checkResult = PrinterChecker.IsValidPrinterSettings(dialog.PrinterSettings, document, withPdfPrinter);
+                // The check sees the settings as they are saved and used for printing.
+                var chosen = CustomPrinterSettings.DecodePrinterSettings(CustomPrinterSettings.EncodePrinterSettings(dialog.PrinterSettings));
+                var checkResult = PrinterChecker.IsValidPrinterSettings(chosen, document, withPdfPrinter);
                 if (checkResult != PrinterChecker.PrinterCheckResult.OK)
                 {
                     if (document != null)
@@ -82,12 +84,12 @@ namespace RalnoBex
                     }
                     else
                     {
-                        Tools.MessageBox.Show("Auf dem gewählten Drucker kann nicht gedruckt werden (" + checkResult + "). Wählen Sie bitte einen anderen Drucker aus.",
+                        Tools.MessageBox.Show("Auf dem gewählten Drucker kann nicht gedruckt werden. Wählen Sie bitte einen anderen Drucker aus.",
                             "Ausdruck nicht möglich.", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                     return;
                 }
-                printerSettings = dialog.PrinterSettings;
+                printerSettings = chosen;
                 ShowPrinter();
                 EnableButtons(true);
             }

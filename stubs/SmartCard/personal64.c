@@ -5,7 +5,8 @@
  * card/cert.der and card/key.pem beside the module's folder (<PersonalInstall>/bin64/../card).
  * Login as user without a PIN stands for the entry at the reader's PIN pad and is accepted; while
  * the file card/wrong-pin-once exists, the next login removes it and fails with
- * CKR_PIN_INCORRECT. Signing does CKM_SHA256_RSA_PKCS_PSS (SHA-256, MGF1-SHA-256, salt 32) with
+ * CKR_PIN_INCORRECT; while card/tamper-once exists, the next signature removes it and comes out with one
+ * bit flipped, as a damaged card would give. Signing does CKM_SHA256_RSA_PKCS_PSS (SHA-256, MGF1-SHA-256, salt 32) with
  * OpenSSL. Only the calls the client makes are implemented; all others answer
  * CKR_FUNCTION_NOT_SUPPORTED. Types follow PKCS#11 v2.20 on 64-bit Unix (CK_ULONG = unsigned long).
  */
@@ -394,6 +395,9 @@ static CK_RV C_Sign(CK_SESSION_HANDLE s, CK_BYTE *data, CK_ULONG len, CK_BYTE *s
         && EVP_DigestSign(md, signature, &out, data, len) == 1;
     EVP_MD_CTX_free(md);
     if (!ok) return CKR_FUNCTION_FAILED;
+    char flag[PATH_MAX + 32];
+    snprintf(flag, sizeof flag, "%s/tamper-once", card_dir);
+    if (unlink(flag) == 0) signature[out / 2] ^= 0x01;
     *signatureLen = out;
     return CKR_OK;
 }
