@@ -53,7 +53,7 @@ namespace RalnoBex
 
         private bool AllSettingsAreValid()
         {
-            return dgvDocuments.Rows.Cast<DataGridViewRow>().Any(r => (int)r.Cells[colCopies.Index].Value > 0)
+            return dgvDocuments.Rows.Cast<DataGridViewRow>().Any(r => r.Cells[colCopies.Index].Value is int copies && copies > 0)
                 && SettingPersistence.LoadPrinterSettings(SETTINGS_KEY) != null;
         }
 

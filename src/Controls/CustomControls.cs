@@ -27,6 +27,9 @@ namespace RalnoBex.Controls
 
 			NumericUpDownEditingControl ctl =
 				DataGridView.EditingControl as NumericUpDownEditingControl;
+			// Mono's text box cell puts its own text box in place, so the value is then edited as text.
+			if (ctl == null)
+				return;
 			// Use the default row value when Value property is null.
 			if (this.Value == null)
 			{
