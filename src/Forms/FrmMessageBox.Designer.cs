@@ -34,7 +34,6 @@ namespace RalnoBex.Forms
 			// 
 			// lblText
 			// 
-			this.lblText.AutoSize = true;
 			this.lblText.Location = new System.Drawing.Point(60, 16);
 			this.lblText.MaximumSize = new System.Drawing.Size(520, 0);
 			this.lblText.Name = "lblText";

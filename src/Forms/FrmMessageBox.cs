@@ -25,6 +25,7 @@ namespace RalnoBex.Forms
 
 			// The window grows with the text; the buttons stay at the bottom right.
 			var textSize = lblText.GetPreferredSize(new Size(lblText.MaximumSize.Width, 0));
+			lblText.Size = textSize;
 			ClientSize = new Size(Math.Max(ClientSize.Width, lblText.Left + textSize.Width + 20),
 				Math.Max(ClientSize.Height, lblText.Top + textSize.Height + 70));
 		}
