@@ -19,6 +19,17 @@ namespace RalnoBex
             Scale = scale;
         }
 
+        /// <summary>
+        /// The offsets and scale saved under the prefix by FrmPrintSettings.
+        /// </summary>
+        public static CustomPrinterSettings Load(string prefix)
+        {
+            return new CustomPrinterSettings(
+                Convert.ToSingle(SettingPersistence.LoadSetting("horizontalOffset" + prefix)),
+                Convert.ToSingle(SettingPersistence.LoadSetting("verticalOffset" + prefix)),
+                SettingPersistence.LoadScale(prefix));
+        }
+
         public float HorizontalOffset { get; }
         public float VerticalOffset { get; }
         public int Scale { get; }

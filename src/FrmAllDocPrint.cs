@@ -2,7 +2,6 @@ using RalnoBex.Connector;
 using RalnoBex.PrintSpool;
 using RalnoBex.Services;
 using System;
-using System.Drawing;
 using System.Drawing.Printing;
 using System.Linq;
 using System.Threading.Tasks;
@@ -26,7 +25,7 @@ namespace RalnoBex
             this.connector = connector;
             controller = new PrintFormController(connector, this);
             this.connector.FetchComplete += connector_Complete;
-            ShowPrinter();
+            FrmSetup.ShowPrinter(lblPrinterName, SETTINGS_KEY);
         }
 
         void connector_Complete()
@@ -41,16 +40,6 @@ namespace RalnoBex
             });
         }
 
-        private void ShowPrinter()
-        {
-            PrinterSettings settings = SettingPersistence.LoadPrinterSettings(SETTINGS_KEY);
-            if (settings != null)
-            {
-                lblPrinterName.Text = settings.GetPrinterName(37);
-                lblPrinterName.ForeColor = Color.Empty;
-            }
-        }
-
         private bool AllSettingsAreValid()
         {
             return dgvDocuments.Rows.Cast<DataGridViewRow>().Any(r => r.Cells[colCopies.Index].Value is int copies && copies > 0)
@@ -61,7 +50,7 @@ namespace RalnoBex
         {
             var first = connector.GetDocuments().FirstOrDefault() as AntragDruckDokument;
             new FrmPrintSettings(connector, SETTINGS_KEY, false, true, "für Dokumente", first) { TestPrintEnabled = true }.ShowDialog(this);
-            ShowPrinter();
+            FrmSetup.ShowPrinter(lblPrinterName, SETTINGS_KEY);
             btnPrint.Enabled = AllSettingsAreValid();
         }
 
@@ -86,10 +75,7 @@ namespace RalnoBex
                 }
             }
             EnableButtons(false);
-            CustomPrinterSettings customSettings = new CustomPrinterSettings(
-                Convert.ToSingle(SettingPersistence.LoadSetting("horizontalOffset" + SETTINGS_KEY)),
-                Convert.ToSingle(SettingPersistence.LoadSetting("verticalOffset" + SETTINGS_KEY)),
-                SettingPersistence.LoadScale(SETTINGS_KEY));
+            CustomPrinterSettings customSettings = CustomPrinterSettings.Load(SETTINGS_KEY);
 
             // Each document starts only when the one before has printed; a failure stops the rest.
             Task chain = Tools.GetCompletedTask();

@@ -2,7 +2,6 @@ using RalnoBex.Connector;
 using RalnoBex.PrintSpool;
 using RalnoBex.Services;
 using System;
-using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 
@@ -27,7 +26,7 @@ namespace RalnoBex
             this.documentId = documentId;
             controller = new PrintFormController(connector, this);
             this.connector.FetchComplete += connector_Complete;
-            ShowPrinter();
+            FrmSetup.ShowPrinter(lblPrinterName, SETTINGS_KEY);
         }
 
         void connector_Complete()
@@ -41,16 +40,6 @@ namespace RalnoBex
             });
         }
 
-        private void ShowPrinter()
-        {
-            PrinterSettings settings = SettingPersistence.LoadPrinterSettings(SETTINGS_KEY);
-            if (settings != null)
-            {
-                lblPrinterName.Text = settings.GetPrinterName(37);
-                lblPrinterName.ForeColor = Color.Empty;
-            }
-        }
-
         private bool AllSettingsAreValid()
         {
             return document != null && nudNumberOfCopies.Value > 0 && SettingPersistence.LoadPrinterSettings(SETTINGS_KEY) != null;
@@ -59,7 +48,7 @@ namespace RalnoBex
         private void btnSelectPrinter_Click(object sender, EventArgs e)
         {
             new FrmPrintSettings(connector, SETTINGS_KEY, false, true, "für Dokumente", document) { TestPrintEnabled = true }.ShowDialog(this);
-            ShowPrinter();
+            FrmSetup.ShowPrinter(lblPrinterName, SETTINGS_KEY);
             btnPrint.Enabled = AllSettingsAreValid();
         }
 
@@ -79,10 +68,7 @@ namespace RalnoBex
             }
             EnableButtons(false);
             printerSettings.Copies = (short)nudNumberOfCopies.Value;
-            CustomPrinterSettings customSettings = new CustomPrinterSettings(
-                Convert.ToSingle(SettingPersistence.LoadSetting("horizontalOffset" + SETTINGS_KEY)),
-                Convert.ToSingle(SettingPersistence.LoadSetting("verticalOffset" + SETTINGS_KEY)),
-                SettingPersistence.LoadScale(SETTINGS_KEY));
+            CustomPrinterSettings customSettings = CustomPrinterSettings.Load(SETTINGS_KEY);
             controller.StartPrint(document.Id, printerSettings, customSettings).ContinueWith(t =>
             {
                 PrintPolicy.OnPrintProcessCompleted();

@@ -19,7 +19,10 @@ namespace RalnoBex
             ShowPrinter(lblDocumentPrinterName, "");
         }
 
-        private void ShowPrinter(Label lbl, string prefix)
+        /// <summary>
+        /// Shows the printer saved under the prefix; the label keeps its text when none is saved.
+        /// </summary>
+        internal static void ShowPrinter(Label lbl, string prefix)
         {
             var settings = SettingPersistence.LoadPrinterSettings(prefix);
             if (settings != null)
