@@ -134,7 +134,10 @@ namespace RalnoBex
         {
             if (showDialog)
             {
-                new FrmPrintSettings(connector, prefix, false, true, dialogPostfix, null) { TestPrintEnabled = true }.ShowDialog();
+                using (var frmPrintSettings = new FrmPrintSettings(connector, prefix, false, true, dialogPostfix, null) { TestPrintEnabled = true })
+                {
+                    frmPrintSettings.ShowDialog();
+                }
             }
 
             PrinterSettings settings = SettingPersistence.LoadPrinterSettings(prefix);
@@ -241,10 +244,11 @@ namespace RalnoBex
 
             // The copies start only if the original task ran to completion, and the completion
             // report only if the copies did. A faulted or cancelled original skips both. Wait()
-            // keeps the second continuation from firing before the copies finish.
+            // keeps the second continuation from firing before the copies finish. The copies are
+            // started on the UI thread, as the original is, because they read the form's controls.
             PrintOriginalIfNecessary().ContinueWith((origTask) =>
             {
-                PrintCopiesIfNecessary().Wait();
+                ((Task)Invoke(new Func<Task>(PrintCopiesIfNecessary))).Wait();
             }, TaskContinuationOptions.OnlyOnRanToCompletion).ContinueWith(t =>
             {
                 OnDualPrintCompleted();

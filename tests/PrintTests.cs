@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing.Printing;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using RalnoBex.Connector;
 using RalnoBex.PrintSpool;
 using Xunit;
@@ -73,6 +76,58 @@ namespace RalnoBex.Tests
             Assert.Throws<AggregateException>(() => refused.StartPrint().Wait());
             Assert.Equal(DocPrinter.PrintState.PrintCopiesNotAllowed, last);
             Assert.Equal(jobs + 1, CompletedJobs());
+            Assert.False(ListensToQuit(refused));
+        }
+
+        private static IEnumerable<Button> Buttons(Control control) =>
+            control.Controls.Cast<Control>().SelectMany(c => c is Button button ? new[] { button } : Buttons(c));
+
+        /// <summary>Whether the printer would still fail its Task when the program quits.</summary>
+        private static bool ListensToQuit(DocPrinter printer) =>
+            ((Delegate)typeof(SigPrintApp).GetField("Quit", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))?
+                .GetInvocationList().Any(listener => listener.Target == printer) ?? false;
+
+        [Fact]
+        public void PrinterChosenInTheDialogPrintsEverySimplexPage()
+        {
+            // Mono's print dialog gives the queue's A4 as PaperKind.Custom, so the document asks for that.
+            var document = new AntragDruckDokument("doc1", "antrag.pdf", 0, null, "Custom", 1, 1);
+            using (var pdf = System.IO.File.OpenRead(System.IO.Path.Combine(Portal.Root, "stubs", "Server", "documents", "antrag.pdf")))
+            {
+                document.ReadPDF(pdf);
+            }
+            // Answers each print dialog as the user would: first Cancel, then OK on the default printer.
+            var answer = DialogResult.Cancel;
+            int dialogs = 0;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 300 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    {
+                        dialogs++;
+                        Buttons(dialog).First(b => b.Text == answer.ToString()).PerformClick();
+                    }
+                };
+                timer.Start();
+
+                var cancelled = new DocPrinter(document, true, null, null, false);
+                Assert.True(cancelled.StartPrint().IsCanceled);
+                Assert.False(ListensToQuit(cancelled));
+
+                answer = DialogResult.OK;
+                var printer = new DocPrinter(document, true, null, null, false);
+                printer.ActivateSimplexPrint(0);
+                printer.CheckPrintCopyAllowed += (sender, count) => true;
+                DocPrinter next = null;
+                printer.OnPrintProgress += (state, sender) => { if (state == DocPrinter.PrintState.PrintJobComplete) next = sender.GetNextPageSimplexDocPrinter(); };
+                var printed = printer.StartPrint();
+                for (int i = 0; i < 100 && next == null; i++) Thread.Sleep(100);
+                next.CheckPrintCopyAllowed += (sender, count) => true;
+                next.StartPrint();
+                Assert.True(printed.Wait(TimeSpan.FromSeconds(60)));
+                Assert.Equal(2, dialogs);
+            }
         }
 
         [Fact]

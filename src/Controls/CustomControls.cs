@@ -67,7 +67,7 @@ namespace RalnoBex.Controls
 			{
 				// Accepts only NumericUpDownCell as template; null is allowed through.
 				if (value != null &&
-					!value.GetType().IsAssignableFrom(typeof(NumericUpDownCell)))
+					!typeof(NumericUpDownCell).IsAssignableFrom(value.GetType()))
 				{
 					throw new InvalidCastException("Must be a NumericUpDownCell");
 				}

@@ -200,6 +200,7 @@ namespace RalnoBex.PrintSpool
                     DialogResult result = dialog.ShowDialog();
                     if (result != DialogResult.OK)
                     {
+                        Dispose();
                         RaiseProgress(PrintState.DialogAborted);
                         completionSource.SetCanceled();
                         return completionSource.Task;
@@ -211,6 +212,8 @@ namespace RalnoBex.PrintSpool
                     }
                     PrinterChecker.ShowPrintSelectError(checkResult, Document);
                 }
+                // Kept for the next pages of a simplex print, so their printers show no dialog.
+                printerSettings = pd.PrinterSettings;
             }
 
             // Copies is read after the dialog, so the user's choice is the count that gets checked
@@ -220,6 +223,7 @@ namespace RalnoBex.PrintSpool
             // A missing handler counts as a refusal, just as a false return does.
             if (!(CheckPrintCopyAllowed?.Invoke(this, PrintedCopyCount) ?? false))
             {
+                Dispose();
                 RaiseProgress(PrintState.PrintCopiesNotAllowed);
                 completionSource.SetException(new Exception("Printing not allowed"));
                 return completionSource.Task;
@@ -232,16 +236,20 @@ namespace RalnoBex.PrintSpool
             try
             {
                 // If this throws a Win32Exception, the Task faults here without going through
-                // OnFailure.
+                // OnFailure, unless EndPrint has already ended it that way.
                 pd.Print(); // this actually starts the printing, it is probably not synchronous
             }
             catch (Win32Exception ex)
             {
                 Dispose();
                 log.Error(ex);
-                RaiseProgress(PrintState.PrintJobError);
+                if (!raisedFinalEvent)
+                {
+                    raisedFinalEvent = true;
+                    RaiseProgress(PrintState.PrintJobError);
 
-                completionSource.SetException(ex);
+                    completionSource.SetException(ex);
+                }
             }
 
             return completionSource.Task;

@@ -6,8 +6,17 @@ namespace RalnoBex.PrintSpool
     {
         public string GetProperty(PropertyDataCollection properties, string key)
         {
-            // A missing key or a null value both give an empty string.
-            PropertyData data = properties[key];
+            // A missing key or a null value both give an empty string. The indexer throws for a
+            // missing key.
+            PropertyData data;
+            try
+            {
+                data = properties[key];
+            }
+            catch (ManagementException)
+            {
+                return "";
+            }
             if (data?.Value == null)
             {
                 return "";
