@@ -71,7 +71,7 @@ namespace RalnoBex
 
         public void ZoomFit()
         {
-            if (currentDocument == null)
+            if (currentDocument == null || images == null || images.Length == 0)
             {
                 return;
             }
@@ -114,6 +114,12 @@ namespace RalnoBex
                 pic.Dispose();
             }
             pagePics.Clear();
+            // The old pages' bitmaps go with them, so fit never measures a previous document.
+            foreach (var image in images ?? new Image[0])
+            {
+                image.Dispose();
+            }
+            images = null;
             if (currentDocument.PdfDocument == null)
             {
                 return;
@@ -189,8 +195,8 @@ namespace RalnoBex
         {
             var margin = panelDocument.AutoScrollMargin.Height;
             // Pages are stacked top to bottom with one margin above each, centred horizontally but
-            // never closer than 10 pixels to the left edge.
-            var y = margin;
+            // never closer than 10 pixels to the left edge, all shifted by the current scroll offset.
+            var y = margin - panelDocument.VerticalScroll.Value;
             foreach (var pb in pagePics)
             {
                 //This is need to prevent the PictureBox to render the image wrong upon resizing
@@ -199,7 +205,7 @@ namespace RalnoBex
                 pb.Width = (int)(pb.Image.Width / zoomDivisor);
                 pb.Height = (int)(pb.Image.Height / zoomDivisor);
                 pb.Margin = new Padding(10);
-                pb.Left = Math.Max((panelDocument.Width - pb.Width) / 2, 10);
+                pb.Left = Math.Max((panelDocument.Width - pb.Width) / 2, 10) - panelDocument.HorizontalScroll.Value;
                 pb.Visible = true;
                 y += pb.Height + margin;
             }

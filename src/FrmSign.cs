@@ -302,8 +302,8 @@ namespace RalnoBex
 			}
 
 			// Once this is set, OnUIThread drops all further UI actions, so background callbacks
-			// do not Invoke on a closing form.
-			signFormClose = true;
+			// do not Invoke on a closing form. A cancelled close leaves the form working.
+			signFormClose = !e.Cancel;
 		}
 
 		private void btnSign_Click(object sender, EventArgs e)
@@ -343,10 +343,11 @@ namespace RalnoBex
 					// Invoke is synchronous, so selectedHolder is assigned before it is returned.
 					OnUIThread(() => {
 						CloseProgressForm();
-						FrmSelectCert selectCertForm = new FrmSelectCert(holders);
-						if (selectCertForm.ShowDialog(this) != DialogResult.OK)
-							selectedHolder = null;
-						selectedHolder = selectCertForm.SelectedHolder;
+						using (FrmSelectCert selectCertForm = new FrmSelectCert(holders)) {
+							if (selectCertForm.ShowDialog(this) != DialogResult.OK)
+								selectedHolder = null;
+							selectedHolder = selectCertForm.SelectedHolder;
+						}
 					});
 
 					return selectedHolder;

@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
+using System.Windows.Forms;
 using RalnoBex.Connector;
 using RalnoBex.Crypto;
 using RalnoBex.Model;
@@ -59,6 +62,74 @@ namespace RalnoBex.Tests
             var connector = Loaded("m=Sig");
             Assert.Equal(2, connector.SignatureDocument.PdfDocument.PageCount);
             Assert.Equal("SHA-256", connector.SignatureDocument.Hash.Algorithm);
+        }
+
+        [Fact]
+        public void PreviewFitsZoomsWhileScrolledAndLetsGoOfEarlierPages()
+        {
+            var certificate = new AntragDokument(0, null);
+            using (var pdf = System.IO.File.OpenRead(Path.Combine(Portal.Root, "stubs", "Server", "documents", "ursprungszeugnis.pdf")))
+            {
+                certificate.ReadPDF(pdf);
+            }
+            using (var form = new Form { ClientSize = new Size(500, 400) })
+            {
+                var viewer = new DocumentViewer { Dock = DockStyle.Fill };
+                form.Controls.Add(viewer);
+                form.Show();
+                viewer.LoadDocument(new AntragDokument(0, null));
+                viewer.ZoomFit();
+
+                viewer.LoadDocument(certificate);
+                var page = Pages(viewer).Single();
+                var panel = (ScrollableControl)page.Parent;
+                viewer.ZoomIn();
+                // Mono sets the scroll range on a resize.
+                form.ClientSize = new Size(520, 420);
+                panel.AutoScrollPosition = new Point(0, 300);
+                viewer.ZoomIn();
+                Assert.NotEqual(0, panel.VerticalScroll.Value);
+                Assert.Equal(panel.AutoScrollMargin.Height - panel.VerticalScroll.Value, page.Top);
+
+                var image = page.Image;
+                viewer.LoadDocument(Loaded("m=Sig").SignatureDocument);
+                Assert.Equal(2, Pages(viewer).Count());
+                Assert.Throws<ArgumentException>(() => image.Width);
+            }
+        }
+
+        private static IEnumerable<PictureBox> Pages(Control control) =>
+            control.Controls.Cast<Control>().SelectMany(c => c is PictureBox page ? new[] { page } : Pages(c));
+
+        [Fact]
+        public void ClosingAnsweredNoKeepsTheFormWorking()
+        {
+            var connector = portal.Signature("m=Sig");
+            using (var form = new FrmSign(connector))
+            {
+                form.Show();
+                Pump(() => form.Enabled);
+                Portal.Messages.Answers.Enqueue(DialogResult.No);
+                form.Close();
+                Pump(() => Portal.Messages.Answers.Count == 0);
+                Assert.True(form.Visible);
+                // A fetch's first progress step shows the progress window, which disables the form
+                // until the fetch completes.
+                connector.FetchSignaturDataAsync();
+                Assert.False(form.Enabled);
+                Pump(() => form.Enabled);
+                Assert.True(form.Enabled);
+            }
+        }
+
+        /// <summary>Runs the form's messages until the condition holds, at most ten seconds.</summary>
+        private static void Pump(Func<bool> until)
+        {
+            for (int i = 0; i < 200 && !until(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
         }
 
         [Fact]

@@ -413,7 +413,7 @@ namespace RalnoBex.Connector
             // The success event is raised only after the finish call completes; if all 3 attempts
             // fail, the exception reaches the unexpected-error handler.
             TryCommunicate(() => SendData(new RestRequest(checkHandle.PostFinishProcessURL, Method.POST)), 3, "Beende Signaturanfrage");
-            SignatureCheckComplete?.Invoke(true, null);
+            NotifyAboutSignatureComplete();
         }
 
         private void NotifyAboutRunningCheck(long alreadyWaitedMillis, SignatureCheckDto checkHandle)

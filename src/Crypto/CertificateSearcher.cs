@@ -241,7 +241,7 @@ namespace RalnoBex.Crypto
                 log.Warn(String.Format("Die Zertifikatssuche hat länger als {0}s gedauert", maxDuration.TotalSeconds));
                 // The task is marked cancelled before the token is cancelled, so a late result
                 // from the worker thread is dropped by TrySetResult.
-                searchState.SetCanceled();
+                searchState.TrySetCanceled();
                 // The token only asks the iterator to stop; the thread itself is not aborted and
                 // may keep running.
                 cancelSource.Cancel();

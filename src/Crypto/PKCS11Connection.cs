@@ -363,8 +363,10 @@ namespace RalnoBex.Crypto
             {
                 log.Debug("Privater Schlüssel gefunden!");
                 // The mechanism is SHA-256 with RSA-PSS, so the card hashes the input itself;
-                // dataToSign is the raw data.
-                using (var signMech = factories.MechanismFactory.Create(CKM.CKM_SHA256_RSA_PKCS_PSS))
+                // dataToSign is the raw data. PSS needs its parameters: MGF1 with SHA-256 and a
+                // salt of 32 bytes, as the server verifies.
+                var pssParams = factories.MechanismParamsFactory.CreateCkRsaPkcsPssParams(ConvertUtils.UInt64FromCKM(CKM.CKM_SHA256), ConvertUtils.UInt64FromCKG(CKG.CKG_MGF1_SHA256), 32);
+                using (var signMech = factories.MechanismFactory.Create(CKM.CKM_SHA256_RSA_PKCS_PSS, pssParams))
                 {
                     log.Debug("Lasse Daten durch Signaturkarte mit privatem Schlüssel signieren");
                     var result = session.Sign(signMech, privateKey[0], dataToSign);

@@ -6,9 +6,10 @@
  * Login as user without a PIN stands for the entry at the reader's PIN pad and is accepted; while
  * the file card/wrong-pin-once exists, the next login removes it and fails with
  * CKR_PIN_INCORRECT; while card/tamper-once exists, the next signature removes it and comes out with one
- * bit flipped, as a damaged card would give. Signing does CKM_SHA256_RSA_PKCS_PSS (SHA-256, MGF1-SHA-256, salt 32) with
- * OpenSSL. Only the calls the client makes are implemented; all others answer
- * CKR_FUNCTION_NOT_SUPPORTED. Types follow PKCS#11 v2.20 on 64-bit Unix (CK_ULONG = unsigned long).
+ * bit flipped, as a damaged card would give. Signing does CKM_SHA256_RSA_PKCS_PSS with OpenSSL; its
+ * parameters (SHA-256, MGF1-SHA-256, salt 32) are required, as on a real card. Only the calls the
+ * client makes are implemented; all others answer CKR_FUNCTION_NOT_SUPPORTED. Types follow PKCS#11
+ * v2.20 on 64-bit Unix (CK_ULONG = unsigned long).
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
@@ -368,11 +369,9 @@ static CK_RV C_SignInit(CK_SESSION_HANDLE s, CK_MECHANISM *mechanism, CK_OBJECT_
     if (!logged_in) return CKR_USER_NOT_LOGGED_IN;
     if (object != KEY_HANDLE) return CKR_KEY_HANDLE_INVALID;
     if (mechanism->mechanism != CKM_SHA256_RSA_PKCS_PSS) return CKR_MECHANISM_INVALID;
-    if (mechanism->pParameter != NULL) {
-        CK_RSA_PKCS_PSS_PARAMS *p = mechanism->pParameter;
-        if (mechanism->ulParameterLen != sizeof *p || p->hashAlg != CKM_SHA256 || p->mgf != CKG_MGF1_SHA256 || p->sLen != 32)
-            return CKR_MECHANISM_PARAM_INVALID;
-    }
+    CK_RSA_PKCS_PSS_PARAMS *p = mechanism->pParameter;
+    if (p == NULL || mechanism->ulParameterLen != sizeof *p || p->hashAlg != CKM_SHA256 || p->mgf != CKG_MGF1_SHA256 || p->sLen != 32)
+        return CKR_MECHANISM_PARAM_INVALID;
     sessions[s].sign_ready = 1;
     return CKR_OK;
 }
