@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using RalnoBex.Connector;
 using RalnoBex.Connector.Dtos.Sig.Nexus;
 using RalnoBex.NexusCheck;
@@ -136,6 +137,11 @@ namespace RalnoBex.Tests
                 var service = new NexusService();
                 Assert.True(service.EvaluateInstallationRecommendations(update, state));
                 Assert.Equal(1, service.Exits);
+
+                // A required update with nothing to download ends the program after its message too.
+                update.NexusDownloadInfo = null;
+                Assert.True(service.EvaluateInstallationRecommendations(update, state));
+                Assert.Equal(2, service.Exits);
             }
         }
 
@@ -162,6 +168,19 @@ namespace RalnoBex.Tests
             var finder = new NexusInstallationFinder();
             Assert.Equal(new Version(5, 1, 0), finder.GetInstalledVersion());
             Assert.Equal("/opt/nexus-personal/bin64/personal64.dll", finder.GetPkcs11DllPath());
+
+            // A CurrentVersion whose key is missing counts as not found, and the default folder
+            // (absent here) is tried.
+            const string personal = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Personal";
+            Registry.SetValue(personal, "CurrentVersion", "9.9");
+            try
+            {
+                Assert.Null(finder.GetPkcs11DllPath());
+            }
+            finally
+            {
+                Registry.SetValue(personal, "CurrentVersion", "5.1.0");
+            }
         }
     }
 }

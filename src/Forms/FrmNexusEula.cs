@@ -56,8 +56,10 @@ namespace RalnoBex.Forms
         /// </summary>
         public static DialogResult ShowModal(AntragDokument dokument)
         {
-            var frmNexusEula = new FrmNexusEula(dokument);
-            return frmNexusEula.ShowDialog();
+            using (var frmNexusEula = new FrmNexusEula(dokument))
+            {
+                return frmNexusEula.ShowDialog();
+            }
         }
 
         #endregion

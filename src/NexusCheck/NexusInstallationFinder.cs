@@ -183,7 +183,7 @@ namespace RalnoBex.NexusCheck
                 // PersonalInstall.
                 using (RegistryKey versionKey = installationKey.OpenSubKey(rootKeyString + "\\" + installationKeyVersionString))
                 {
-                    installPath = versionKey.GetValue("PersonalInstall")?.ToString();
+                    installPath = versionKey?.GetValue("PersonalInstall")?.ToString();
                 }
 
                 if (installPath == null)

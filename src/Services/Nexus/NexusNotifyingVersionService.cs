@@ -81,10 +81,11 @@ namespace RalnoBex.Services.Nexus
                 thread.Start();
                 return true;
             }
-            if (!dialogResult.Equals(DialogResult.OK))
+            if (!dialogResult.Equals(DialogResult.OK) || nexusUpdateDto.UpdateRequired)
             {
                 // Declining a required update, or a message with nothing to download, ends the
-                // application.
+                // application. So does a required update with nothing to download, whose forms
+                // stay hidden.
                 if (nexusUpdateDto.UpdateRequired || nexusUpdateDto.NexusDownloadInfo == null)
                 {
                     Exit();
