@@ -49,7 +49,10 @@ namespace RalnoBex
         private void btnSelectPrinter_Click(object sender, EventArgs e)
         {
             var first = connector.GetDocuments().FirstOrDefault() as AntragDruckDokument;
-            new FrmPrintSettings(connector, SETTINGS_KEY, false, true, "für Dokumente", first) { TestPrintEnabled = true }.ShowDialog(this);
+            using (var frmPrintSettings = new FrmPrintSettings(connector, SETTINGS_KEY, false, true, "für Dokumente", first) { TestPrintEnabled = true })
+            {
+                frmPrintSettings.ShowDialog(this);
+            }
             FrmSetup.ShowPrinter(lblPrinterName, SETTINGS_KEY);
             btnPrint.Enabled = AllSettingsAreValid();
         }
@@ -65,9 +68,10 @@ namespace RalnoBex
             var jobs = dgvDocuments.Rows.Cast<DataGridViewRow>()
                 .Select(r => new { Document = (AntragDruckDokument)r.Tag, Copies = (int)r.Cells[colCopies.Index].Value })
                 .Where(j => j.Copies > 0).ToList();
+            PrinterSettings savedSettings = SettingPersistence.LoadPrinterSettings(SETTINGS_KEY);
             foreach (var job in jobs)
             {
-                var check = PrinterChecker.IsValidPrinterSettings(SettingPersistence.LoadPrinterSettings(SETTINGS_KEY), job.Document, connector.IsDemoMode);
+                var check = PrinterChecker.IsValidPrinterSettings(savedSettings, job.Document, connector.IsDemoMode);
                 if (check != PrinterChecker.PrinterCheckResult.OK)
                 {
                     PrinterChecker.ShowPrintSelectError(check, job.Document);

@@ -47,7 +47,10 @@ namespace RalnoBex
 
         private void btnSelectPrinter_Click(object sender, EventArgs e)
         {
-            new FrmPrintSettings(connector, SETTINGS_KEY, false, true, "für Dokumente", document) { TestPrintEnabled = true }.ShowDialog(this);
+            using (var frmPrintSettings = new FrmPrintSettings(connector, SETTINGS_KEY, false, true, "für Dokumente", document) { TestPrintEnabled = true })
+            {
+                frmPrintSettings.ShowDialog(this);
+            }
             FrmSetup.ShowPrinter(lblPrinterName, SETTINGS_KEY);
             btnPrint.Enabled = AllSettingsAreValid();
         }

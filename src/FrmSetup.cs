@@ -34,7 +34,10 @@ namespace RalnoBex
 
         private void SetNewSettings(Label lbl, string prefix, string dialogPostfix)
         {
-            new FrmPrintSettings(null, prefix, false, true, dialogPostfix, null).ShowDialog(this);
+            using (var frmPrintSettings = new FrmPrintSettings(null, prefix, false, true, dialogPostfix, null))
+            {
+                frmPrintSettings.ShowDialog(this);
+            }
             ShowPrinter(lbl, prefix);
         }
 

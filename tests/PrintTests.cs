@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing.Printing;
 using System.Linq;
@@ -79,9 +78,6 @@ namespace RalnoBex.Tests
             Assert.False(ListensToQuit(refused));
         }
 
-        private static IEnumerable<Button> Buttons(Control control) =>
-            control.Controls.Cast<Control>().SelectMany(c => c is Button button ? new[] { button } : Buttons(c));
-
         /// <summary>Whether the printer would still fail its Task when the program quits.</summary>
         private static bool ListensToQuit(DocPrinter printer) =>
             ((Delegate)typeof(SigPrintApp).GetField("Quit", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))?
@@ -92,10 +88,7 @@ namespace RalnoBex.Tests
         {
             // Mono's print dialog gives the queue's A4 as PaperKind.Custom, so the document asks for that.
             var document = new AntragDruckDokument("doc1", "antrag.pdf", 0, null, "Custom", 1, 1);
-            using (var pdf = System.IO.File.OpenRead(System.IO.Path.Combine(Portal.Root, "stubs", "Server", "documents", "antrag.pdf")))
-            {
-                document.ReadPDF(pdf);
-            }
+            Portal.ReadDocument(document, "antrag.pdf");
             // Answers each print dialog as the user would: first Cancel, then OK on the default printer.
             var answer = DialogResult.Cancel;
             int dialogs = 0;
@@ -106,7 +99,7 @@ namespace RalnoBex.Tests
                     foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                     {
                         dialogs++;
-                        Buttons(dialog).First(b => b.Text == answer.ToString()).PerformClick();
+                        Portal.Controls<Button>(dialog).First(b => b.Text == answer.ToString()).PerformClick();
                     }
                 };
                 timer.Start();

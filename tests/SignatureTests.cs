@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -68,10 +67,7 @@ namespace RalnoBex.Tests
         public void PreviewFitsZoomsWhileScrolledAndLetsGoOfEarlierPages()
         {
             var certificate = new AntragDokument(0, null);
-            using (var pdf = System.IO.File.OpenRead(Path.Combine(Portal.Root, "stubs", "Server", "documents", "ursprungszeugnis.pdf")))
-            {
-                certificate.ReadPDF(pdf);
-            }
+            Portal.ReadDocument(certificate, "ursprungszeugnis.pdf");
             using (var form = new Form { ClientSize = new Size(500, 400) })
             {
                 var viewer = new DocumentViewer { Dock = DockStyle.Fill };
@@ -81,7 +77,7 @@ namespace RalnoBex.Tests
                 viewer.ZoomFit();
 
                 viewer.LoadDocument(certificate);
-                var page = Pages(viewer).Single();
+                var page = Portal.Controls<PictureBox>(viewer).Single();
                 var panel = (ScrollableControl)page.Parent;
                 viewer.ZoomIn();
                 // Mono sets the scroll range on a resize.
@@ -93,13 +89,10 @@ namespace RalnoBex.Tests
 
                 var image = page.Image;
                 viewer.LoadDocument(Loaded("m=Sig").SignatureDocument);
-                Assert.Equal(2, Pages(viewer).Count());
+                Assert.Equal(2, Portal.Controls<PictureBox>(viewer).Count());
                 Assert.Throws<ArgumentException>(() => image.Width);
             }
         }
-
-        private static IEnumerable<PictureBox> Pages(Control control) =>
-            control.Controls.Cast<Control>().SelectMany(c => c is PictureBox page ? new[] { page } : Pages(c));
 
         [Fact]
         public void ClosingAnsweredNoKeepsTheFormWorking()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -80,6 +81,19 @@ namespace RalnoBex.Tests
         public SignatureConnector Signature(string query) => new SignatureConnector(new RestClient(), Parameters(query));
 
         public PrintConnector Print(string query) => new PrintConnector(new RestClient(), Parameters(query));
+
+        /// <summary>Reads one of the stand-in's documents (stubs/Server/documents) into the document.</summary>
+        public static void ReadDocument(AntragDokument document, string file)
+        {
+            using (var pdf = File.OpenRead(Path.Combine(Root, "stubs", "Server", "documents", file)))
+            {
+                document.ReadPDF(pdf);
+            }
+        }
+
+        /// <summary>The controls of type T inside the control, at any depth.</summary>
+        public static IEnumerable<T> Controls<T>(Control control) where T : Control =>
+            control.Controls.Cast<Control>().SelectMany(c => c is T found ? new[] { found } : Controls<T>(c));
 
         /// <summary>Waits up to five seconds for the stand-in to print a line containing text.</summary>
         public bool Logged(string text)
