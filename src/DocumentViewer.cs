@@ -157,9 +157,9 @@ namespace RalnoBex
                 // as the panel scrolls. Subtracting the offset from the base scroll makes the
                 // content follow the cursor.
                 var p = ((PictureBox)sender).PointToScreen(new Point(e.X, e.Y));
-                var dp = p.X - this.basePoint.X;
+                var dx = p.X - this.basePoint.X;
                 var dy = p.Y - this.basePoint.Y;
-                this.MoveScroll(panelDocument.HorizontalScroll, this.baseH - dp);
+                this.MoveScroll(panelDocument.HorizontalScroll, this.baseH - dx);
                 this.MoveScroll(panelDocument.VerticalScroll, this.baseV - dy);
             }
         }

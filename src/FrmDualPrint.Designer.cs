@@ -237,8 +237,8 @@ namespace RalnoBex
             this.Name = "FrmDualPrint";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = global::RalnoBex.Services.AppName.GetProductNameWithVersion();
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FrmCertificatePrint_FormClosing);
-            this.Shown += new System.EventHandler(this.FrmCertificatePrint_Shown);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FrmDualPrint_FormClosing);
+            this.Shown += new System.EventHandler(this.FrmDualPrint_Shown);
             this.panel1.ResumeLayout(false);
             this.panel1.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();

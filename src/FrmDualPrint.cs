@@ -303,12 +303,12 @@ namespace RalnoBex
         }
 
 
-        private void FrmCertificatePrint_FormClosing(object sender, FormClosingEventArgs e)
+        private void FrmDualPrint_FormClosing(object sender, FormClosingEventArgs e)
         {
             this.connector.ReportAppClosed();
         }
 
-        private void FrmCertificatePrint_Shown(object sender, EventArgs e)
+        private void FrmDualPrint_Shown(object sender, EventArgs e)
         {
             // The print data is fetched once the form is visible. The result arrives through
             // connector_Complete.

@@ -113,22 +113,22 @@ namespace RalnoBex
 		{
 			// this is done on the UI thread, too
 
-			int webviewIndex = viewer.Parent.Controls.IndexOf(viewer);
+			int viewerIndex = viewer.Parent.Controls.IndexOf(viewer);
 			viewer.Parent.Controls.Remove(viewer);
 
 
 			// remove download button
-			int downloadButtonRect = btnDownload.Left;
+			int downloadButtonLeft = btnDownload.Left;
 			btnDownload.Hide();
 
 			// move other button instead
-			btnDemoSign.Left = downloadButtonRect;
+			btnDemoSign.Left = downloadButtonLeft;
 
 			// make window smaller
 			this.MinimumSize = new Size(this.MinimumSize.Width, 240);
 
 			// prepare a new panel to replace viewer with
-			var titlePanel = new Panel() {
+			var hintPanel = new Panel() {
 				Dock = DockStyle.Fill,
 				Location = new Point(0, 129),
 				Margin = new Padding(37, 157, 37, 157),
@@ -150,11 +150,11 @@ namespace RalnoBex
 			messageLbl.ForeColor = Color.Black;
 
 			// place the textblock
-			titlePanel.Controls.Add(messageLbl);
+			hintPanel.Controls.Add(messageLbl);
 
 			// place the panel
-			Controls.Add(titlePanel);
-			Controls.SetChildIndex(titlePanel, webviewIndex);
+			Controls.Add(hintPanel);
+			Controls.SetChildIndex(hintPanel, viewerIndex);
 
 			// Tell .NET that the form changes its appearance
 			PerformLayout();
@@ -566,7 +566,7 @@ namespace RalnoBex
 				prompt += "\n\nWarnung: Antragsteller konnte nicht ermittelt werden.";
 			}
 
-			Tools.MessageBox.ShowModal(this, prompt, "Signatur nicht möglich", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			Tools.MessageBox.ShowModal(this, prompt, SIG_IMPOSSIBLE, MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
 
 		/// <summary>

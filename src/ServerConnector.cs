@@ -48,12 +48,12 @@ namespace RalnoBex
 
         private readonly Services.ClientVersionService versionService;
 
-        protected NameValueCollection col;
+        protected NameValueCollection startupParameters;
 
         public NameValueCollection StartupParameters
         {
-            get { return col; }
-            set { col = value; }
+            get { return startupParameters; }
+            set { startupParameters = value; }
         }
 
 
@@ -95,7 +95,7 @@ namespace RalnoBex
         {
             IsDemoMode = parameters.IsDemoMode;
             Process = parameters.Process;
-            col = parameters.AllParameters;
+            startupParameters = parameters.AllParameters;
 
             InitializationAddress = parameters.InitializationAddress;
             var token = parameters.Token;

@@ -6,7 +6,7 @@ namespace RalnoBex.Crypto
     {
         public CertificateHolder Certificate { get; set; }
         /// <summary>
-        /// A valid certificate has an empty set; SelectInvalidDueToDateOrMissingKey uses entries
+        /// A valid certificate has an empty set; SelectInvalidDueToDate uses entries
         /// only when there is exactly one reason.
         /// </summary>
         public ISet<CertificateInvalidReason> Reasons { get; set; }

@@ -259,7 +259,7 @@ namespace RalnoBex.Crypto
             {
                 // Only certificates whose single invalidity reason is the date get listed, so the
                 // user is not told "expired" about a certificate that has further defects.
-                var withDateFailure = SelectInvalidDueToDateOrMissingKey(certSearchResult);
+                var withDateFailure = SelectInvalidDueToDate(certSearchResult);
                 if (withDateFailure.Count > 0)
                 {
                     string plural = withDateFailure.Count == 1 ? "wurde ein Zertifikat gefunden, das" : $"wurden {withDateFailure.Count} Zertifikate gefunden, die";
@@ -285,10 +285,7 @@ namespace RalnoBex.Crypto
               "Bitte installieren Sie es und versuchen es dann erneut.");
         }
 
-        /// <summary>
-        /// In spite of the name, only the Date reason is matched here.
-        /// </summary>
-        public List<CertificateHolder> SelectInvalidDueToDateOrMissingKey(CertificateSearchResult certSearchResult)
+        public List<CertificateHolder> SelectInvalidDueToDate(CertificateSearchResult certSearchResult)
         {
             return certSearchResult.InvalidCertificates
                                    .Where(badCert =>

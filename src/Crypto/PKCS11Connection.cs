@@ -124,10 +124,10 @@ namespace RalnoBex.Crypto
                     {
                         // find certs
                         log.Debug("Ermittle Zertifikate auf Signaturkarte");
-                        List<IObjectHandle> cards = session.FindAllObjects(certQuery);
-                        log.DebugFormat("Es wurden {0} Zertifikate gefunden, diese werden nun mit dem zu verwendenden Zertifikat verglichen", cards.Count);
+                        List<IObjectHandle> certs = session.FindAllObjects(certQuery);
+                        log.DebugFormat("Es wurden {0} Zertifikate gefunden, diese werden nun mit dem zu verwendenden Zertifikat verglichen", certs.Count);
                         var certNr = 1;
-                        foreach (IObjectHandle cert in cards)
+                        foreach (IObjectHandle cert in certs)
                         {
                             log.DebugFormat("Prüfe Zertifikat #{0}", certNr++);
                             // check the serial number of that certificate
@@ -194,7 +194,7 @@ namespace RalnoBex.Crypto
                             result = GetSmartCardInfo(certHolder, slot);
                             // The result is taken from the first slot whose certificate serial
                             // matches.
-                            return false; // break after the first action, don't loop over all cards
+                            return false; // break after the first action, don't loop over all certs
                         });
                 }
 
@@ -234,8 +234,8 @@ namespace RalnoBex.Crypto
                 if (cancelToken.IsCancellationRequested) { break; }
                 using (ISession session = sortedSlot.OpenSession(SessionType.ReadOnly))
                 {
-                    List<IObjectHandle> cards = session.FindAllObjects(certQuery);
-                    foreach (IObjectHandle cert in cards)
+                    List<IObjectHandle> certs = session.FindAllObjects(certQuery);
+                    foreach (IObjectHandle cert in certs)
                     {
                         // Only the first CKA_VALUE attribute is read; it holds the DER bytes of
                         // the certificate.

@@ -2,7 +2,7 @@ using System.Management;
 
 namespace RalnoBex.PrintSpool
 {
-    public class PrintPropertyPipe : ProptertyPipe
+    public class PrintPropertyPipe : PropertyPipe
     {
         public string GetProperty(PropertyDataCollection properties, string key)
         {

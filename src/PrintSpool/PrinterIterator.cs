@@ -12,7 +12,7 @@ namespace RalnoBex.PrintSpool
         PrinterChecker.PrinterCheckResult ForEach(string query, Func<PrinterProperties, PrinterChecker.PrinterCheckResult> callback);
     }
 
-    public interface ProptertyPipe
+    public interface PropertyPipe
     {
         string GetProperty(PropertyDataCollection properties, string key);
     }

@@ -43,17 +43,17 @@ namespace RalnoBex.Services {
       return this.GetVersion().ToString();
     }
 
-    public void NotifyUserAboutIncompatibleClient(IncompatibleClientException cood) {
-      Uri installLink = cood.InstallLink;
+    public void NotifyUserAboutIncompatibleClient(IncompatibleClientException exception) {
+      Uri installLink = exception.InstallLink;
 
       // With no install link only an OK button is shown, so the result can never be Yes and no
       // link is opened.
       var result = messageBox.ShowModal(null,
         "Die installierte Version des " + AppName.GetProductName() + " ist nicht mit dem Server kompatibel.\r\n\r\n" +
-        "    Installiert:\t" + cood.FoundVersion + "\r\n" +
-        "    Benötigt:\t" + cood.RequiredVersion + "\r\n\r\n" +
+        "    Installiert:\t" + exception.FoundVersion + "\r\n" +
+        "    Benötigt:\t" + exception.RequiredVersion + "\r\n\r\n" +
         "Diese Anwendung wird nun geschlossen.\r\n" +
-        (installLink != null ? "Möchten Sie die Version " + cood.RequiredVersion + " jetzt herunterladen?" : "Kontaktieren Sie ihren Administrator, um die benötigte Version " + cood.RequiredVersion + " zu installieren."),
+        (installLink != null ? "Möchten Sie die Version " + exception.RequiredVersion + " jetzt herunterladen?" : "Kontaktieren Sie ihren Administrator, um die benötigte Version " + exception.RequiredVersion + " zu installieren."),
         "Version der Anwendung nicht kompatibel",
           installLink != null ? System.Windows.Forms.MessageBoxButtons.YesNo :   System.Windows.Forms.MessageBoxButtons.OK,
           System.Windows.Forms.MessageBoxIcon.Error);
