@@ -93,7 +93,7 @@ namespace RalnoBex
                         // a time, so the user can turn the sheet between pages.
                         if (dokument.PdfDocument.PageCount > 1 && printerSettings.Duplex == System.Drawing.Printing.Duplex.Simplex)
                         {
-                                if (beleg == "kopie" || beleg == "original")
+                                if (beleg == AntragDruckDokument.COPY_ID || beleg == AntragDruckDokument.ORIGINAL_ID)
                                 {
                                         doc.ActivateSimplexPrint(0); 
                                 }

@@ -122,8 +122,7 @@ namespace RalnoBex
 		/// <param name="e">Event Informationen</param>
 		private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
 		{
-			var exceptionVal = e.ExceptionObject;
-			if (exceptionVal is Exception)
+			if (e.ExceptionObject is Exception)
 			{
 				log.Error("Unhandled Exception", e.ExceptionObject as Exception);
 				KillAppAfterError(e.ExceptionObject as Exception);

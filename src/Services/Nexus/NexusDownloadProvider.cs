@@ -58,8 +58,7 @@ namespace RalnoBex.Services.Nexus
         /// </summary>
         private bool BeforeSave(string fileName)
         {
-            string pathIncludingFilename = fileName;
-            if (File.Exists(pathIncludingFilename))
+            if (File.Exists(fileName))
             {
                 SaveError();
                 return false;
@@ -69,8 +68,8 @@ namespace RalnoBex.Services.Nexus
             {
                 // A test file is created and removed at once to prove write access before the
                 // download starts.
-                File.Create(pathIncludingFilename).Close();
-                File.Delete(pathIncludingFilename);
+                File.Create(fileName).Close();
+                File.Delete(fileName);
             }
             catch (Exception)
             {
