@@ -273,12 +273,7 @@ namespace RalnoBex
             // The original is always printed as exactly one copy, whatever the saved settings
             // hold.
             printerSettings.Copies = 1;
-            // The offsets and scale are loaded under keys ending in "original", matching
-            // SETTINGS_KEY_ORIGINAL.
-            CustomPrinterSettings customSettings = new CustomPrinterSettings(
-                Convert.ToSingle(SettingPersistence.LoadSetting("horizontalOffsetoriginal")),
-                Convert.ToSingle(SettingPersistence.LoadSetting("verticalOffsetoriginal")),
-                Convert.ToInt32(SettingPersistence.LoadScale(SETTINGS_KEY_ORIGINAL)));
+            CustomPrinterSettings customSettings = CustomPrinterSettings.Load(SETTINGS_KEY_ORIGINAL);
             return controller.StartPrint(AntragDruckDokument.ORIGINAL_ID, printerSettings, customSettings);
         }
 
@@ -293,12 +288,7 @@ namespace RalnoBex
             PrinterSettings printerSettings = pdgCopies.PrinterSettings;
             // The cast to Int16 holds because the count is at most 99.
             printerSettings.Copies = (Int16)copies;
-            // The offsets and scale are loaded under keys ending in "kopie", matching
-            // SETTINGS_KEY_COPY.
-            CustomPrinterSettings customSettings = new CustomPrinterSettings(
-                Convert.ToSingle(SettingPersistence.LoadSetting("horizontalOffsetkopie")),
-                Convert.ToSingle(SettingPersistence.LoadSetting("verticalOffsetkopie")),
-                Convert.ToInt32(SettingPersistence.LoadScale(SETTINGS_KEY_COPY)));
+            CustomPrinterSettings customSettings = CustomPrinterSettings.Load(SETTINGS_KEY_COPY);
             return controller.StartPrint(AntragDruckDokument.COPY_ID, printerSettings, customSettings);
         }
 
